@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-public class VidaPersonaje : MonoBehaviour
+public class VidaPersonaje : MonoBehaviour, Damageable
 {
     public int vidaMaxima = 100;
     public int vidaActual;
@@ -19,6 +19,11 @@ public class VidaPersonaje : MonoBehaviour
         vidaActual = vidaMaxima;
         barraDeVida.maxValue = vidaMaxima;
         barraDeVida.value = vidaActual;
+    }
+
+    public void TakeDamage(int damageAmount)
+    {
+        TomarDaño(damageAmount);
     }
 
     public void TomarDaño(int cantidad)
