@@ -64,6 +64,8 @@ public class MovimientoEnemigo : MonoBehaviour, Personaje, Damageable
             {
                 enemigoAnimaciones.SetBool("caminando", false);
                 enemigoAnimaciones.SetBool("atacando", true);
+                // Stops in range, keeping vertical velocity, so it does not walk on past the target.
+                rb.linearVelocity = new Vector2(0, rb.linearVelocity.y);
                 // The timer starts at zero, so the first shot comes one physics step after
                 // reaching range.
                 if (disparoTimer < 0)
