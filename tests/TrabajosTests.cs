@@ -252,7 +252,7 @@ public class TrabajosTests : Juego
         Assert.True(barrera.activeSelf);
 
         var vida = Buscar<VidaPersonaje>("Burbuja");
-        MovimientoEnemigo enemigo = Enemigo(-9, velocidad: 0, frecuencia: 0.5f);
+        MovimientoEnemigo enemigo = Enemigo(-8, velocidad: 0, frecuencia: 0.5f);
         Esperar(3);
         Assert.Equal(100, vida.vidaActual);
 
