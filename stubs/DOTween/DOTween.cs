@@ -71,7 +71,10 @@ namespace DG.Tweening
         static DOTweenComponent runner;
 
         public static Tween To(Func<float> getter, Action<float> setter, float endValue, float duration) =>
-            Add(null, duration, () =>
+            Add(null, getter, setter, endValue, duration);
+
+        internal static Tween Add(UnityEngine.Object target, Func<float> getter, Action<float> setter, float endValue, float duration) =>
+            Add(target, duration, () =>
             {
                 float from = getter();
                 return t => setter(from + (endValue - from) * t);
@@ -128,38 +131,25 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         public static Tween DOFade(this CanvasGroup target, float endValue, float duration) =>
-            DOTween.Add(target, duration, () =>
-            {
-                float from = target.alpha;
-                return t => target.alpha = from + (endValue - from) * t;
-            });
+            DOTween.Add(target, () => target.alpha, x => target.alpha = x, endValue, duration);
 
         public static Tween DOFade(this AudioSource target, float endValue, float duration) =>
-            DOTween.Add(target, duration, () =>
-            {
-                float from = target.volume;
-                return t => target.volume = from + (endValue - from) * t;
-            });
+            DOTween.Add(target, () => target.volume, x => target.volume = x, endValue, duration);
 
         public static Tween DOScale(this Transform target, float endValue, float duration) =>
-            DOTween.Add(target, duration, () =>
-            {
-                Vector3 from = target.localScale;
-                return t => target.localScale = from + (new Vector3(endValue, endValue, endValue) - from) * t;
-            });
+            Vector(target, () => target.localScale, v => target.localScale = v, new Vector3(endValue, endValue, endValue), duration);
 
         public static Tween DOAnchorPos(this RectTransform target, Vector2 endValue, float duration) =>
-            DOTween.Add(target, duration, () =>
-            {
-                Vector2 from = target.anchoredPosition;
-                return t => target.anchoredPosition = from + (endValue - from) * t;
-            });
+            Vector(target, () => target.anchoredPosition, v => target.anchoredPosition = v, endValue, duration);
 
         public static Tween DOSizeDelta(this RectTransform target, Vector2 endValue, float duration) =>
+            Vector(target, () => target.sizeDelta, v => target.sizeDelta = v, endValue, duration);
+
+        static Tween Vector(UnityEngine.Object target, Func<Vector3> getter, Action<Vector3> setter, Vector3 endValue, float duration) =>
             DOTween.Add(target, duration, () =>
             {
-                Vector2 from = target.sizeDelta;
-                return t => target.sizeDelta = from + (endValue - from) * t;
+                Vector3 from = getter();
+                return t => setter(from + (endValue - from) * t);
             });
     }
 }

@@ -40,8 +40,6 @@ namespace UnityEngine
         public bool activeSelf { get; internal set; } = true;
         public Transform transform => (Transform)components[0];
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
