@@ -71,6 +71,8 @@ public class NavigationSystem : MonoBehaviour
     bool menuManagerSuscribed;
     private void OnDisable()
     {
+        // Disabling stops the press coroutine, so its handle is cleared here or no new press starts.
+        navigationCoroutine = null;
         if (MenuManager.instance != null && menuManagerSuscribed)
         {
             MenuManager.instance.OnMenuOpen -= OnMenuOpen;
@@ -95,8 +97,8 @@ public class NavigationSystem : MonoBehaviour
             {
                 Navigable playButton = Navigable.instances.Find(x => x.buttonName.ToLower() == "play" || x.buttonName.ToLower() == "continue" || x.buttonName.ToLower() == "back" || x.buttonName.ToLower() == "new button");
                 // This uses Unity's bool conversion, so a destroyed button counts as missing. If
-                // no named button is found, a random registered one is picked.
-                SetActiveButton(playButton ? playButton : Navigable.instances[UnityEngine.Random.Range(0, Navigable.instances.Count)]);
+                // no named button is found, a random registered one is picked, or none if none is.
+                SetActiveButton(playButton ? playButton : Navigable.instances.ElementAtOrDefault(UnityEngine.Random.Range(0, Navigable.instances.Count)));
             }
 
             HandleNavigation();

@@ -72,6 +72,10 @@ public class TrabajosTests : Juego
         Assert.Equal("credits", nav.activeButton.buttonName);
         Esperar(0.55f);
         Assert.Equal("quit", nav.activeButton.buttonName);
+        // Switched off and on while a press runs, it still takes the next press.
+        nav.gameObject.SetActive(false);
+        Esperar(0.1f);
+        nav.gameObject.SetActive(true);
 
         Host.SetAxis("Vertical", 0);
         Esperar(0.1f);
