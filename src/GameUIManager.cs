@@ -186,9 +186,9 @@ public class GameUIManager : MonoBehaviour
     public void BlackScreen(float targetAlpha, Action OnCompleteEvent, bool setAsLastSibling = false)
     {
         // One shared tween ID, so a new call cancels the previous fade and that fade's OnComplete
-        // never runs.
+        // never runs. It runs on unscaled time, so it also ends while the game is paused.
         DOTween.Kill("blackScreen");
-        blackScreen.DOFade(targetAlpha, 0.7f).SetId("blackScreen").OnComplete(() =>
+        blackScreen.DOFade(targetAlpha, 0.7f).SetId("blackScreen").SetUpdate(true).OnComplete(() =>
         {
             OnCompleteEvent?.Invoke();
         });

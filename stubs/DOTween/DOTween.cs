@@ -46,6 +46,9 @@ namespace DG.Tweening
             return this;
         }
 
+        /// <summary>True runs the tween on unscaled time, as every tween here already runs.</summary>
+        public Tween SetUpdate(bool isIndependentUpdate) => this;
+
         public Tween OnComplete(TweenCallback action)
         {
             onComplete = action;
