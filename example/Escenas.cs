@@ -145,6 +145,7 @@ public static class Escenas
         resultado.pantallaDerrota = Grupo("PantallaDerrota", canvas, 0);
         resultado.contadorMenuTexto = Texto("TextoRegreso", canvas);
         resultado.loadMenuDelay = 3;
+        Set(resultado, "menuScene", Titulo);
         resultado.AlGanarJuego = new UnityEvent();
         resultado.AlPerderJuego = new UnityEvent();
         resultado.AlGanarJuego.AddListener(MusicManager.PlayVictoryMusic);

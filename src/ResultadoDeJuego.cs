@@ -15,6 +15,7 @@ public class ResultadoDeJuego : MonoBehaviour
     /// Read as a build index by LoadScene.
     /// </summary>
     [Scene]
+    [SerializeField]
     int menuScene;
 
     public float loadMenuDelay;
