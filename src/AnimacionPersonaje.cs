@@ -48,6 +48,8 @@ public class AnimacionPersonaje : MonoBehaviour
         atacando = true;
         animador.SetBool("atacando", true);
 
+        // The animator enters the attack state on its next update, so its length is read a frame later.
+        yield return null;
         float duracionAtaque = animador.GetCurrentAnimatorStateInfo(0).length;
         yield return new WaitForSeconds(duracionAtaque);
 
