@@ -63,6 +63,8 @@ public class MusicManager : MonoBehaviour
 
         DontDestroyOnLoad(gameObject);
         instance = this;
+        // Until SetVolume is called, a crossfade fades the incoming source to the inspector volume.
+        rawMusicVolume = musicVolume;
         // The inactive source is stopped and silenced so only one source is audible at startup.
         switch (ActiveSource)
         {
@@ -175,8 +177,8 @@ public class MusicManager : MonoBehaviour
     static void OnSongChangeComplete()
     {
         // Requests are played in order, one crossfade each. A queued clip that matches the
-        // then-active one is dropped with a warning.
-        if(instance.musicQueue.Count > 0) ChangeSong(instance.musicQueue.Dequeue());
+        // then-active one is dropped with a warning, and the next one is tried.
+        while(instance.musicQueue.Count > 0 && !instance.changingSong) ChangeSong(instance.musicQueue.Dequeue());
     }
 
     public static void PlayMenuMusic()
