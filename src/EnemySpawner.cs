@@ -32,7 +32,7 @@ public class EnemySpawner : MonoBehaviour
     {
         // Waves are spread over the countdown minus 10 seconds, e.g. 30 seconds and 5 waves give
         // one wave every 4 seconds.
-        tiempoPorHorda = ((contador.tiempoRestante) - 10) / hordas;
+        tiempoPorHorda = (contador.tiempoRestante - 10) / hordas;
         
         int horda = 0;
         // Keeps spawning waves beyond the count of hordas until the game ends; InverseLerp clamps,

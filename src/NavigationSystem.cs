@@ -121,7 +121,7 @@ public class NavigationSystem : MonoBehaviour
     {
         // Only one press coroutine runs at a time. Vertical is checked before horizontal, so a
         // diagonal counts as up or down.
-        if(!(navigationCoroutine != null))
+        if(navigationCoroutine == null)
         {
             // The axis must strictly exceed the threshold, so with 0.9 a value of exactly 0.9 does
             // not count.
