@@ -45,10 +45,7 @@ public class Disparo : MonoBehaviour
             else
             {
                 Vector2 direccion = (objetivoDisparo.position - puntoDeDisparo.position).normalized;
-                if (rb != null)
-                {
-                    rb.linearVelocity = direccion * velocidadProyectil;
-                }
+                rb.linearVelocity = direccion * velocidadProyectil;
             }
 
             // Only raised when the projectile has a Rigidbody2D.

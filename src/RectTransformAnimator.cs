@@ -94,8 +94,7 @@ public class RectTransformAnimator : MonoBehaviour
 
         // Captures the current position and size as a new clip named "new clip" with a default
         // duration of half a second.
-        var newClip = new AnimationClip(rt.anchoredPosition, rt.sizeDelta, 0.5f, GetComponent<RectTransform>());
-        clips.Add(newClip);
+        clips.Add(new AnimationClip(rt.anchoredPosition, rt.sizeDelta, 0.5f, rt));
     }
 
     public void Play(string clipName, Action OnComplete = null)
