@@ -57,7 +57,7 @@ public class AudioClipManager : MonoBehaviour
             // hence the destroy delay of length / pitch below.
             tempSource.Play();
 
-            //Destroy one the clip is not playing anymore
+            //Destroy once the clip is not playing anymore
             Destroy(tempSourceGo, clip.length / pitchToUse);
 
             //Dont go on
